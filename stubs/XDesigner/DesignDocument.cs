@@ -2,6 +2,7 @@
 // The root of the element tree: the current element, images, the bound control and the XML file.
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
 using System.Xml;
@@ -12,11 +13,17 @@ namespace XDesignerDom
     {
         private DesignElement myCurrentElement;
 
+        private static string strClipboard;
+
         public DesignDocument()
         {
             myOwnerDocument = this;
             myCurrentElement = this;
+            UndoList = new UndoList(this);
         }
+
+        public event DesignerEventHandler DesignerEvent;
+        public UndoList UndoList { get; }
 
         public string Name { get; set; }
         public string Title { get; set; }
@@ -36,14 +43,13 @@ namespace XDesignerDom
         public DesignElement CurrentElement { get { return myCurrentElement; } }
 
         /// <summary>Every element below the document, depth first.</summary>
-        internal DesignElementList AllElements
+        internal DesignElementList AllElements { get { return AllOf(this); } }
+
+        private static DesignElementList AllOf(DesignElement e)
         {
-            get
-            {
-                DesignElementList list = new DesignElementList();
-                AddAll(this, list);
-                return list;
-            }
+            DesignElementList list = new DesignElementList();
+            AddAll(e, list);
+            return list;
         }
 
         private static void AddAll(DesignElement e, DesignElementList list)
@@ -55,11 +61,38 @@ namespace XDesignerDom
             }
         }
 
+        internal void OnDesignerEvent(DesignerEventStyles style, DesignElement element)
+        {
+            if (DesignerEvent != null)
+                DesignerEvent(this, new DesignerEventArgs(style, element, this));
+        }
+
+        /// <summary>
+        /// Makes the element current and selected. Selection stays among siblings: a new parent, or
+        /// one that allows no multi-selection, clears the others. Raises SelectChanged on a change.
+        /// </summary>
         public void SetCurrentElement(DesignElement element)
         {
+            DesignElement old = myCurrentElement;
+            if (old != null && old.Parent != null && (element == null || old.Parent != element.Parent || !old.Parent.MultiSelect))
+                old.Parent.ClearSelection();
             myCurrentElement = element;
             if (element != null)
                 element.bolSelected = true;
+            if (old != element)
+                OnDesignerEvent(DesignerEventStyles.SelectChanged, element);
+        }
+
+        /// <summary>The current element and its selected siblings, in their order.</summary>
+        internal DesignElementList Selection
+        {
+            get
+            {
+                DesignElementList list = new DesignElementList();
+                if (myCurrentElement != null && myCurrentElement.Parent != null)
+                    list.AddRange(myCurrentElement.Parent.Items.Where(e => e == myCurrentElement || e.bolSelected));
+                return list;
+            }
         }
 
         public void Clear()
@@ -68,6 +101,144 @@ namespace XDesignerDom
             myCurrentElement = this;
             FileName = null;
             Modified = false;
+            UndoList.Clear();
+        }
+
+        /// <summary>Removes the element from its parent; a current element inside it gives way to the parent.</summary>
+        internal void Detach(DesignElement element)
+        {
+            DesignElementContainer parent = element.Parent;
+            parent.Remove(element);
+            if (element.EqualsOrContains(myCurrentElement))
+                myCurrentElement = parent;
+            OnDesignerEvent(DesignerEventStyles.RemoveElement, element);
+        }
+
+        /// <summary>After an undo or redo: the document is modified and every view is rebuilt.</summary>
+        internal void AfterChange()
+        {
+            Modified = true;
+            OnDesignerEvent(DesignerEventStyles.RefreshView, myCurrentElement);
+        }
+
+        public bool CanCopy { get { return Selection.Count > 0; } }
+        public bool CanPaste { get { return strClipboard != null; } }
+
+        public void Cut()
+        {
+            Copy();
+            DeleteSelection();
+        }
+
+        /// <summary>Keeps the XML form of the selection for Paste.</summary>
+        public void Copy()
+        {
+            if (!CanCopy)
+                return;
+            XmlDocument doc = new XmlDocument();
+            doc.AppendChild(doc.CreateElement("Clipboard"));
+            foreach (DesignElement e in Selection)
+            {
+                XmlElement el = doc.CreateElement(e.TagName);
+                doc.DocumentElement.AppendChild(el);
+                e.ToXML(el);
+            }
+            strClipboard = doc.OuterXml;
+        }
+
+        /// <summary>
+        /// Pastes each copied element into the nearest container, from the current element up, that
+        /// CanContainsElement allows; an element that no container takes is left out. One undo step.
+        /// </summary>
+        public void Paste()
+        {
+            if (!CanPaste)
+                return;
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(strClipboard);
+            DesignElementList all = AllElements, pasted = new DesignElementList();
+            UndoList.BeginLog();
+            foreach (XmlNode node in doc.DocumentElement.ChildNodes)
+            {
+                DesignElement e = DesignSerializationInfoList.Instance.CreateElement(node.Name);
+                DesignElementContainer target = (myCurrentElement as DesignElementContainer) ?? myCurrentElement?.Parent;
+                while (e != null && target != null && !CanContainsElement(target, e.GetType()))
+                    target = target.Parent;
+                if (e == null || target == null)
+                    continue;
+                e.SetOwner(this);
+                Loading = true;
+                try
+                {
+                    e.FromXML((XmlElement)node);
+                }
+                finally
+                {
+                    Loading = false;
+                }
+                target.Add(e);
+                if (e is DesignLinkElement)
+                {
+                    ((DesignLinkElement)e).FindEnds(all);
+                    ((DesignLinkElement)e).RefreshBounds();
+                }
+                foreach (DesignElement child in new[] { e }.Concat(AllOf(e)))
+                    child.RefreshSize();
+                target.RefreshSize();
+                UndoList.AddInsert(e);
+                pasted.Add(e);
+                OnDesignerEvent(DesignerEventStyles.CreateElement, e);
+            }
+            UndoList.EndLog();
+            if (pasted.Count == 0)
+                return;
+            Modified = true;
+            SetCurrentElement(pasted[0]);
+            UpdateView();
+        }
+
+        /// <summary>Deletes the selection and the links that end on what it holds, as one undo step.</summary>
+        public void DeleteSelection()
+        {
+            DesignElementList list = Selection;
+            if (list.Count == 0)
+                return;
+            foreach (DesignElement e in AllElements)
+            {
+                DesignLinkElement link = e as DesignLinkElement;
+                if (link != null && !list.Contains(link) && list.Any(s => s.EqualsOrContains(link.Element1) || s.EqualsOrContains(link.Element2)))
+                    list.Add(link);
+            }
+            UndoList.BeginLog();
+            foreach (DesignElement e in list)
+            {
+                DesignElementContainer parent = e.Parent;
+                int index = parent.Items.IndexOf(e);
+                Detach(e);
+                UndoList.Add(() => parent.InsertElement(e, index), () => Detach(e));
+            }
+            UndoList.EndLog();
+            Modified = true;
+            OnDesignerEvent(DesignerEventStyles.SelectChanged, myCurrentElement);
+            UpdateView();
+        }
+
+        internal string CreatingTag;
+        internal DesignElementContainer CreatingContainer;
+        internal bool CreatingLink;
+
+        /// <summary>The next drag on the design control creates an element of this tag.</summary>
+        public void BeginCreateElement(string tagName)
+        {
+            BeginCreateElement(tagName, null, false);
+        }
+
+        /// <summary>With link true the element is dragged from one element to another.</summary>
+        public void BeginCreateElement(string tagName, DesignElementContainer container, bool link)
+        {
+            CreatingTag = tagName;
+            CreatingContainer = container;
+            CreatingLink = link;
         }
 
         public void UpdateView()

@@ -41,6 +41,15 @@ namespace XDesignerDom
             element.bolSelected = false;
         }
 
+        /// <summary>Adds the element back at the index it had, as an undo does.</summary>
+        internal void InsertElement(DesignElement element, int index)
+        {
+            Add(element);
+            myItems.Remove(element);
+            myItems.Insert(Math.Min(index, myItems.Count), element);
+            ExecuteLayout();
+        }
+
         public virtual void ExecuteLayout()
         {
         }
