@@ -273,6 +273,13 @@ namespace XDesignerDom
             return true;
         }
 
+        /// <summary>Places the element, as a move, a resize or their undo does.</summary>
+        internal void SetBounds(DesignElement element, Rectangle bounds)
+        {
+            element.Bounds = bounds;
+            ElementLocationChange(element);
+        }
+
         /// <summary>Called whenever an element moves or resizes.</summary>
         public virtual void ElementLocationChange(DesignElement element)
         {

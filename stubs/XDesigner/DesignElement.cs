@@ -107,7 +107,7 @@ namespace XDesignerDom
                 myOwnerDocument.UpdateView();
         }
 
-        /// <summary>Scrolls the bound control so that the element is in sight.</summary>
+        /// <summary>Scrolls the bound control to the element when no part of it is in sight.</summary>
         public void ScrollToView()
         {
             ScrollableControl c = myOwnerDocument == null ? null : myOwnerDocument.BindControl as ScrollableControl;
@@ -117,7 +117,7 @@ namespace XDesignerDom
             Rectangle r = AbsBounds;
             Rectangle view = new Rectangle(-c.AutoScrollPosition.X, -c.AutoScrollPosition.Y, c.ClientSize.Width, c.ClientSize.Height);
             Rectangle shown = new Rectangle((int)(r.X * rate), (int)(r.Y * rate), (int)(r.Width * rate), (int)(r.Height * rate));
-            if (!view.Contains(shown))
+            if (!view.IntersectsWith(shown))
                 c.AutoScrollPosition = new Point(shown.X - 10, shown.Y - 10);
         }
 

@@ -20,6 +20,8 @@ namespace XDesignerGUI
             myKeys.Add(key);
         }
 
+        internal int Count { get { return myImages.Count; } }
+
         public int IndexOf(string key) { return myKeys.IndexOf(key); }
 
         public Image this[int index] { get { return myImages[index]; } }
