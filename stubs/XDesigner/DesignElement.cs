@@ -52,7 +52,7 @@ namespace XDesignerDom
 
         public string ID { get { return strID; } set { strID = value; } }
         public virtual string Text { get { return strText; } set { strText = value; } }
-        public virtual string LabelText { get { return Text; } }
+        public virtual string LabelText { get { return Text ?? ID; } }
         /// <summary>What the inline label editor shows and sets.</summary>
         protected virtual string EditLabelValue { get { return Text; } set { Text = value; } }
         internal string LabelValue { get { return EditLabelValue; } set { EditLabelValue = value; } }

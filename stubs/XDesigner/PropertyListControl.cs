@@ -70,22 +70,24 @@ namespace XDesignerProperty
             SuspendLayout();
             while (Controls.Count > 0)
                 Controls[0].Dispose();
+            AutoScrollPosition = Point.Empty;
             if (obj != null)
                 foreach (DesignPropertyAttribute a in DesignSerializationInfoList.GetProperties(obj.GetType()))
                     if (a.Browseable)
                         AddRow(a.Name, obj.GetType().GetProperty(a.Name).PropertyType);
             ResumeLayout();
             AutoScrollMinSize = new Size(1, Items.Count * ItemHeight);
+            AutoScrollPosition = Point.Empty;
             if (AfterSetObject != null)
                 AfterSetObject(this, EventArgs.Empty);
         }
 
         private void AddRow(string name, Type type)
         {
-            int top = Items.Count * ItemHeight + AutoScrollPosition.Y;
+            int top = Items.Count * ItemHeight;
             PropertyStringItem item = new PropertyStringItem(name, ReadValue(name));
             Controls.Add(new Label { Text = name, Bounds = new Rectangle(0, top, 80, ItemHeight), TextAlign = ContentAlignment.MiddleLeft });
-            ComboBox box = new ComboBox { Bounds = new Rectangle(80, top, Math.Max(ClientSize.Width - 80, 40), ItemHeight) };
+            ComboBox box = new ComboBox { Bounds = new Rectangle(80, top, Math.Max(ClientSize.Width - 80 - SystemInformation.VerticalScrollBarWidth, 40), ItemHeight) };
             box.Anchor = AnchorStyles.Left | AnchorStyles.Top | AnchorStyles.Right;
             item.Editor = box;
             item.ListItems = type == typeof(bool) ? new[] { "True", "False" } : type.IsEnum ? Enum.GetNames(type) : null;
