@@ -204,7 +204,10 @@ namespace XDesigner.Designer
             Invalidate();
         }
 
-        /// <summary>Ends a move with one undo step, or creates the element that BeginCreateElement asked for.</summary>
+        /// <summary>
+        /// Ends a move with one undo step and ElementPropChanged (Left and Top changed), or creates the
+        /// element that BeginCreateElement asked for.
+        /// </summary>
         protected override void OnMouseUp(MouseEventArgs e)
         {
             base.OnMouseUp(e);
@@ -225,6 +228,7 @@ namespace XDesigner.Designer
                 }
                 undo.EndLog();
                 myDocument.Modified = true;
+                myDocument.OnDesignerEvent(DesignerEventStyles.ElementPropChanged, myDocument.CurrentElement);
             }
             myMoving = null;
             Invalidate();

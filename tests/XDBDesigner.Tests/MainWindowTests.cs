@@ -114,6 +114,8 @@ namespace XDBDesigner.Tests
             Drag(310, 25, 360, 85);
             Assert.Equal(new System.Drawing.Point(350, 80), right.Bounds.Location);
             Assert.Equal(x2 + 50, link.X2);
+            Assert.Equal("350", Properties.Items["Left"].Value);
+            Assert.True(Get<ToolBarButton>("btnUndo").Enabled);
             Click("btnUndo");
             Assert.Equal(new System.Drawing.Point(300, 20), right.Bounds.Location);
             Assert.Equal(x2, link.X2);
