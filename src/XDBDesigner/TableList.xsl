@@ -6,7 +6,7 @@
     <html>
       <body>
         <xsl:for-each select="//Table">
-          <h3><xsl:value-of select="@Name"/> <xsl:value-of select="@Title"/></h3>
+          <h3><xsl:value-of select="@Name"/><xsl:text> </xsl:text><xsl:value-of select="@Title"/></h3>
           <table border="1">
             <tr><th>字段名</th><th>标题</th><th>类型</th><th>宽度</th><th>主键</th><th>可空</th></tr>
             <xsl:for-each select="Field">

@@ -69,7 +69,8 @@ namespace XDesignerDom
 
         /// <summary>
         /// Makes the element current and selected. Selection stays among siblings: a new parent, or
-        /// one that allows no multi-selection, clears the others. Raises SelectChanged on a change.
+        /// one that allows no multi-selection, clears the others. Raises SelectChanged on a change
+        /// and repaints the bound control.
         /// </summary>
         public void SetCurrentElement(DesignElement element)
         {
@@ -81,6 +82,7 @@ namespace XDesignerDom
                 element.bolSelected = true;
             if (old != element)
                 OnDesignerEvent(DesignerEventStyles.SelectChanged, element);
+            UpdateView();
         }
 
         /// <summary>The current element and its selected siblings, in their order.</summary>
@@ -98,7 +100,7 @@ namespace XDesignerDom
         public void Clear()
         {
             myItems.Clear();
-            myCurrentElement = this;
+            SetCurrentElement(this);
             FileName = null;
             Modified = false;
             UndoList.Clear();
@@ -110,7 +112,7 @@ namespace XDesignerDom
             DesignElementContainer parent = element.Parent;
             parent.Remove(element);
             if (element.EqualsOrContains(myCurrentElement))
-                myCurrentElement = parent;
+                SetCurrentElement(parent);
             OnDesignerEvent(DesignerEventStyles.RemoveElement, element);
         }
 
@@ -219,7 +221,6 @@ namespace XDesignerDom
             }
             UndoList.EndLog();
             Modified = true;
-            OnDesignerEvent(DesignerEventStyles.SelectChanged, myCurrentElement);
             UpdateView();
         }
 

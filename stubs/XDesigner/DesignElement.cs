@@ -1,5 +1,6 @@
 // Replacement for the maker's design library, which cannot be had: written from the callers in src/.
 // The base element: identity, place, painting and the XML form of its DesignProperty values.
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Reflection;
@@ -169,8 +170,8 @@ namespace XDesignerDom
         }
 
         /// <summary>
-        /// Reads what ToXML wrote: a missing attribute gives the property its default. Children whose
-        /// tag is not registered are skipped.
+        /// Reads what ToXML wrote: a missing attribute gives the property its default, or its empty
+        /// value when it declares none. Children whose tag is not registered are skipped.
         /// </summary>
         public virtual void FromXML(XmlElement element)
         {
@@ -181,6 +182,8 @@ namespace XDesignerDom
                     p.SetValue(this, DesignSerializationInfoList.FromText(element.GetAttribute(a.Name), p.PropertyType), null);
                 else if (a.HasDefault)
                     p.SetValue(this, DesignSerializationInfoList.DefaultOf(a, p.PropertyType), null);
+                else
+                    p.SetValue(this, p.PropertyType.IsValueType ? Activator.CreateInstance(p.PropertyType) : null, null);
             }
             DesignElementContainer container = this as DesignElementContainer;
             if (container == null)

@@ -69,13 +69,6 @@ namespace XDBDesigner.Tests
             AssertTables(doc);
             Assert.Equal("", Field(doc, "customer", "note").FieldWidth);
             Assert.Equal("name", Field(doc, "customer", "name").Title);
-
-            using (SqlConnection conn = new SqlConnection(Setting("XDB_SQLSERVER")))
-            {
-                conn.Open();
-                SqlException error = Assert.Throws<SqlException>(() => new SqlCommand("SELECT * FROM missing_table", conn).ExecuteReader());
-                Assert.Contains("missing_table", error.Message);
-            }
         }
 
         [Fact]

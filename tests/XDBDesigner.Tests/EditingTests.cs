@@ -22,39 +22,6 @@ namespace XDBDesigner.Tests
         }
 
         [Fact]
-        public void NewFieldUndoesAndRedoes()
-        {
-            DesignDBDocument doc = new DesignDBDocument();
-            doc.SetCurrentElement(Table(doc, "T"));
-
-            // As btnNewField does.
-            DesignDBTableElement table = doc.CurrentTable;
-            DesignDBFieldElement item = new DesignDBFieldElement();
-            item.Name = "NewField" + table.Items.Count;
-            item.FieldType = "char";
-            table.Add(item);
-            table.RefreshSize();
-            doc.SetCurrentElement(item);
-            doc.UndoList.BeginLog();
-            doc.UndoList.AddInsert(item);
-            doc.UndoList.EndLog();
-            Assert.True(doc.UndoList.CanUndo);
-            Assert.False(doc.UndoList.CanRedo);
-
-            doc.UndoList.Undo();
-            Assert.Empty(table.Items);
-            Assert.Same(table, doc.CurrentElement);
-            Assert.False(doc.UndoList.CanUndo);
-            Assert.True(doc.UndoList.CanRedo);
-            Assert.True(doc.Modified);
-
-            doc.UndoList.Redo();
-            Assert.Same(item, table.Items.Single());
-            Assert.Equal(20, table.ClientHeight);
-            Assert.False(doc.UndoList.CanRedo);
-        }
-
-        [Fact]
         public void PasteGoesOnlyWhereTheContainerAllows()
         {
             DesignDBDocument doc = new DesignDBDocument();

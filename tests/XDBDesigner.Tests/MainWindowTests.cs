@@ -92,6 +92,7 @@ namespace XDBDesigner.Tests
             Click("btnUndo");
             Assert.Equal(new[] { "NewField0" }, Names(table));
             Assert.Single(Tree.Nodes[0].Nodes[0].Nodes);
+            Assert.Same(table, Properties.BindObject);
             Assert.True(Get<ToolBarButton>("btnRedo").Enabled);
             Click("btnRedo");
             Assert.Equal(new[] { "NewField0", "NewField1" }, Names(table));
@@ -235,11 +236,16 @@ namespace XDBDesigner.Tests
             Assert.Equal(2, Tree.Nodes[0].Nodes.Count);
             Assert.False(Doc.Modified);
 
+            // The property list leaves a cleared document's field; an opened file keeps no earlier Desc.
             string file = Path.Combine(Path.GetTempPath(), "xdb-open.xml");
             Doc.Save(file);
+            Doc.SetCurrentElement(Doc.AllTables[0].Items[0]);
             Click("btnNew");
             Assert.Empty(Doc.Items);
+            Assert.Same(Doc, Properties.BindObject);
+            Doc.Desc = "Server=earlier";
             Call("OpenDocument", file);
+            Assert.Null(Doc.Desc);
             Assert.Equal(3, Doc.AllTables.Count);
             Assert.Equal(file, Doc.FileName);
             Assert.Equal("CUSTOMER.ID", Tree.Nodes[0].Nodes[0].Nodes[0].Nodes[0].Tag is DesignElement e ? e.ID : null);
