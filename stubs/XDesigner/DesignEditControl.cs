@@ -181,7 +181,6 @@ namespace XDesigner.Designer
             myDocument.SetCurrentElement(hit);
             myMoving = hit.Parent == null || hit.Parent.LockContent || hit is DesignLinkElement ? null : myDocument.Selection;
             myOldBounds = myMoving == null ? null : myMoving.Select(m => m.Bounds).ToArray();
-            Invalidate();
         }
 
         protected override void OnMouseMove(MouseEventArgs e)
