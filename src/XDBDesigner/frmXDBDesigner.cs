@@ -1049,13 +1049,11 @@ namespace XDBDesigner
 			}
 			else if (e.Button==btnBringFront) 
 			{
-				// The bring-to-front and send-to-back buttons run AlignElement with HoldHeight and
-				// HoldWidth, not a z-order change.
-				myHelper.AlignElement(AlignActionStyle.HoldHeight);
+				myHelper.AlignElement(AlignActionStyle.BringToFront);
 			}
 			else if (e.Button==btnSendToBack) 
 			{
-				myHelper.AlignElement(AlignActionStyle.HoldWidth);
+				myHelper.AlignElement(AlignActionStyle.SendToBack);
 			}
 			else if (e.Button==btnZoomin)
 			{
@@ -1195,30 +1193,43 @@ namespace XDBDesigner
 			// .MDB is loaded as XML.
 			string strTemp=strFileName.Trim().ToUpper();
 
-			if (strTemp.EndsWith(".PDM"))
+			try
 			{
-				DBDocumentLoader loader=new DBDocumentLoader(myDocument);
-				loader.LoadFromPDMFile(strFileName);
+				if (strTemp.EndsWith(".PDM"))
+				{
+					DBDocumentLoader loader=new DBDocumentLoader(myDocument);
+					loader.LoadFromPDMFile(strFileName);
 				
-				myDocument.Modified=false;
-				RefreshView();
-			}
-			else if (strTemp.EndsWith(".MDB"))
-			{
-				DBDocumentLoader loader=new DBDocumentLoader(myDocument);
-				loader.LoadFromMDB(strFileName);
+					myDocument.Modified=false;
+					RefreshView();
+				}
+				else if (strTemp.EndsWith(".MDB"))
+				{
+					DBDocumentLoader loader=new DBDocumentLoader(myDocument);
+					loader.LoadFromMDB(strFileName);
 				
-				myDocument.Modified=false;
-				RefreshView();
+					myDocument.Modified=false;
+					RefreshView();
+				}
+				else
+				{
+					myDocument.Load(strFileName);
+					myDocument.Modified=false;
+					RefreshView();
+				}
 			}
-			else
+			catch(Exception ext)
 			{
-				myDocument.Load(strFileName);
-				myDocument.Modified=false;
+				// A file that does not load leaves an empty document with no file name, not a
+				// partly loaded one that a save would write over the last file.
+				myDocument.Clear();
 				RefreshView();
+				this.Cursor=Cursors.Default;
+				Status="加载文件失败 "+strFileName;
+				MessageBox.Show(this,"加载文件失败:"+ext.Message,"系统提示",MessageBoxButtons.OK,MessageBoxIcon.Error);
+				return;
 			}
 
-			// The cursor is reset only on success. If a loader throws, the wait cursor stays.
 			this.Cursor=Cursors.Default;
 
 			Status="成功加载文件 "+strFileName+" 共显示数据表 "+myDocument.AllTables.Count+" 张";
@@ -1265,8 +1276,8 @@ namespace XDBDesigner
 						// handles stay out of the PNG. The finally block restores it even if
 						// CreateBMP or Save throws.
 						myDocument.DesignMode=false;
-						Bitmap image=builder.CreateBMP(1.0f,10,false);
-						image.Save(dlg.FileName,ImageFormat.Png);
+						using(Bitmap image=builder.CreateBMP(1.0f,10,false))
+							image.Save(dlg.FileName,ImageFormat.Png);
 						Status="成功保存图片到文件 "+dlg.FileName;
 					}
 					finally
@@ -1395,6 +1406,8 @@ namespace XDBDesigner
 
 		private void menuOpenSQLServer_Click(object sender, System.EventArgs e)
 		{
+			if (!QuerySave()) return;
+
 			using(dlgSQLServer dlg=new dlgSQLServer())
 			{
 				// The last connection string is kept only for this session. It is set again only
@@ -1408,16 +1421,23 @@ namespace XDBDesigner
 
 					DBDocumentLoader loader=new DBDocumentLoader(myDocument);
 					// The connection is opened before loading and is disposed by the using block
-					// even if the load throws.
-					using(SqlConnection conn=new SqlConnection())
+					// even if the load throws; a failed connection or query is reported.
+					try
 					{
-						conn.ConnectionString=dlg.ConnectionString;
-						conn.Open();
-						int intFieldCount=loader.LoadFromSQLServer(conn);
+						using(SqlConnection conn=new SqlConnection())
+						{
+							conn.ConnectionString=dlg.ConnectionString;
+							conn.Open();
+							int intFieldCount=loader.LoadFromSQLServer(conn);
 
-						myDocument.Modified=false;
-						RefreshView();
-						Status="成功分析SQLSERVER数据库,加载字段信息 "+intFieldCount+" 个";
+							myDocument.Modified=false;
+							RefreshView();
+							Status="成功分析SQLSERVER数据库,加载字段信息 "+intFieldCount+" 个";
+						}
+					}
+					catch(Exception ext)
+					{
+						MessageBox.Show(this,"分析SQLSERVER数据库失败:"+ext.Message,"系统提示",MessageBoxButtons.OK,MessageBoxIcon.Error);
 					}
 				}
 			}

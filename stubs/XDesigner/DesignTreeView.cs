@@ -1,7 +1,7 @@
 // Replacement for the maker's design library, which cannot be had: written from the callers in src/.
 // The element tree and the helper that joins the tree, the property list and the document.
 using System;
-using System.Drawing;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using XDesignerDom;
@@ -107,10 +107,10 @@ namespace XDesigner.Designer
 
     public enum AlignActionStyle
     {
-        /// <summary>The selected siblings take the current element's height.</summary>
-        HoldHeight,
-        /// <summary>The selected siblings take the current element's width.</summary>
-        HoldWidth
+        /// <summary>The selected siblings are painted last, over the others.</summary>
+        BringToFront,
+        /// <summary>The selected siblings are painted first, under the others.</summary>
+        SendToBack
     }
 
     public class DesignerHelper
@@ -166,26 +166,31 @@ namespace XDesigner.Designer
             myDocument.UpdateView();
         }
 
-        /// <summary>The selected siblings take the current element's height or width, as one undo step.</summary>
+        /// <summary>
+        /// Moves the selected siblings, in their order, to the end (BringToFront) or the start
+        /// (SendToBack) of their parent's children, which is the order they are painted in and
+        /// laid out by; one undo step.
+        /// </summary>
         public void AlignElement(AlignActionStyle style)
         {
-            DesignElement current = myDocument.CurrentElement;
+            DesignElementList selection = myDocument.Selection;
+            if (selection.Count == 0)
+                return;
+            DesignElementContainer parent = selection[0].Parent;
+            DesignElement[] oldOrder = parent.Items.ToArray(), others = oldOrder.Except(selection).ToArray();
+            DesignElement[] newOrder = (style == AlignActionStyle.BringToFront ? others.Concat(selection) : selection.Concat(others)).ToArray();
+            SetOrder(parent, newOrder);
             myDocument.UndoList.BeginLog();
-            foreach (DesignElement e in myDocument.Selection)
-            {
-                if (e == current)
-                    continue;
-                Rectangle oldBounds = e.Bounds, newBounds = oldBounds;
-                if (style == AlignActionStyle.HoldHeight)
-                    newBounds.Height = current.Height;
-                else
-                    newBounds.Width = current.Width;
-                myDocument.SetBounds(e, newBounds);
-                myDocument.UndoList.Add(() => myDocument.SetBounds(e, oldBounds), () => myDocument.SetBounds(e, newBounds));
-                myDocument.Modified = true;
-            }
+            myDocument.UndoList.Add(() => SetOrder(parent, oldOrder), () => SetOrder(parent, newOrder));
             myDocument.UndoList.EndLog();
-            myDocument.UpdateView();
+            myDocument.Modified = true;
+        }
+
+        private static void SetOrder(DesignElementContainer parent, DesignElement[] order)
+        {
+            parent.Items.Clear();
+            parent.Items.AddRange(order);
+            parent.Resize();
         }
     }
 }

@@ -65,6 +65,26 @@ namespace XDBDesigner.Tests
             return table;
         }
 
+        /// <summary>Runs the action, cancelling each modal window it opens; returns their captions.</summary>
+        private string[] Dismissing(Action action)
+        {
+            var captions = new System.Collections.Generic.List<string>();
+            using (Timer timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
+                    {
+                        captions.Add(f.Text);
+                        f.DialogResult = DialogResult.Cancel;
+                    }
+                };
+                timer.Start();
+                action();
+            }
+            return captions.ToArray();
+        }
+
         private static string[] Names(DesignElement table) { return table.Items.Select(e => ((DesignDBFieldElement)e).Name).ToArray(); }
 
         [Fact]
@@ -120,6 +140,28 @@ namespace XDBDesigner.Tests
             Click("btnUndo");
             Assert.Equal(new System.Drawing.Point(300, 20), right.Bounds.Location);
             Assert.Equal(x2, link.X2);
+        }
+
+        [Fact]
+        public void OpeningFromSqlServerAsksToSaveAnEditedDocument()
+        {
+            NewTable(20, 20, "A");
+            Assert.Equal(new[] { "系统提示" }, Dismissing(() => Call("menuOpenSQLServer_Click", null, EventArgs.Empty)));
+            Assert.Single(Doc.Items);
+            Assert.True(Doc.Modified);
+        }
+
+        [Fact]
+        public void BringFrontAndSendToBackChangeThePaintingOrderWithUndo()
+        {
+            DesignDBTableElement first = NewTable(20, 20, "A"), second = NewTable(300, 20, "B");
+            Doc.SetCurrentElement(first);
+            Click("btnBringFront");
+            Assert.Equal(new DesignElement[] { second, first }, Doc.Items);
+            Click("btnSendToBack");
+            Assert.Equal(new DesignElement[] { first, second }, Doc.Items);
+            Click("btnUndo");
+            Assert.Equal(new DesignElement[] { second, first }, Doc.Items);
         }
 
         [Fact]
@@ -249,6 +291,13 @@ namespace XDBDesigner.Tests
             Assert.Equal(3, Doc.AllTables.Count);
             Assert.Equal(file, Doc.FileName);
             Assert.Equal("CUSTOMER.ID", Tree.Nodes[0].Nodes[0].Nodes[0].Nodes[0].Tag is DesignElement e ? e.ID : null);
+
+            // A file that does not load is reported and leaves an empty document with no file name.
+            File.WriteAllText(file, "<DBDocument><Table");
+            Assert.Equal(new[] { "系统提示" }, Dismissing(() => Call("OpenDocument", file)));
+            Assert.Empty(Doc.Items);
+            Assert.Null(Doc.FileName);
+            Assert.Equal(Cursors.Default, form.Cursor);
         }
 
         [Fact]
