@@ -249,8 +249,8 @@ namespace XDBDesignerDom
                 {
                     string s = this.strFieldType.ToUpper();
                     // These are plain substring tests, so one type can match several kinds. "LONG"
-                    // is also in IsBinaryField, and "NUMERIC" and "FLOAT" also count as integer
-                    // here, so callers should not treat the kinds as exclusive.
+                    // is also in IsBinaryField, and "NUMERIC" also counts as integer, so callers
+                    // should not treat the kinds as exclusive.
                     return ( s.IndexOf("CHAR") >=0 || s.IndexOf("LONG") >=0 || s.IndexOf("TEXT") >=0 ); 
                 }
                 else
@@ -265,7 +265,7 @@ namespace XDBDesignerDom
                 if( this.strFieldType != null )
                 {
                     string s = this.strFieldType.ToUpper();
-                    return ( s.IndexOf("NUMBER") >=0 || s.IndexOf("INT") >=0 ||  s.IndexOf("NUMERIC") >=0 || s.IndexOf("FLOAT") >=0 ); 
+                    return ( s.IndexOf("NUMBER") >=0 || s.IndexOf("INT") >=0 ||  s.IndexOf("NUMERIC") >=0 ); 
                 }
                 else
                     return false;
@@ -279,7 +279,7 @@ namespace XDBDesignerDom
                 if( this.strFieldType != null )
                 {
                     string s = this.strFieldType.ToUpper();
-                    return ( s.IndexOf("NUMERIC") >=0 || s.IndexOf("REAL") >=0 ||  s.IndexOf("DECIMAL") >=0 || s.IndexOf("MONEY") >=0 ); 
+                    return ( s.IndexOf("NUMERIC") >=0 || s.IndexOf("REAL") >=0 ||  s.IndexOf("DECIMAL") >=0 || s.IndexOf("MONEY") >=0 || s.IndexOf("FLOAT") >=0 ); 
                 }
                 else
                     return false;

@@ -144,7 +144,7 @@ namespace XDBDesignerDom
             w += 20;
 
             if( this.ClientWidth < w || this.ClientHeight < bounds.Bottom + 20 )
-                this.SetClientSize( w , bounds.Bottom + 20 );
+                this.SetClientSize( System.Math.Max( this.ClientWidth , w ) , System.Math.Max( this.ClientHeight , bounds.Bottom + 20 ) );
         }
 
         protected override void DrawContent(XDesignerDom.DesignPaintEventArgs e)

@@ -165,6 +165,10 @@ namespace XDBDesigner.Tests
             Assert.Equal("标题", Field(table, 0).LabelText);
             doc.ShowObjectTitle = false;
             Assert.Equal("F0", Field(table, 0).LabelText);
+
+            Field(table, 2).FieldType = "float";
+            Assert.True(Field(table, 2).IsFloatField);
+            Assert.False(Field(table, 2).IsIntegerField);
         }
     }
 }
