@@ -832,7 +832,7 @@ namespace XDBDesigner
 			}
 			else if (args.Style==DesignerEventStyles.ResetAction)
 			{
-				SetButtonPused(btnPoint);
+				SetButtonPushed(btnPoint);
 			}
 			else
 			{
@@ -845,7 +845,7 @@ namespace XDBDesigner
 				{
 					myTreeView.AddElement(args.Element);
 
-					SetButtonPused(btnPoint);
+					SetButtonPushed(btnPoint);
 				}
 				else
 				{
@@ -869,7 +869,7 @@ namespace XDBDesigner
 		/// Exactly one mode button stays pushed. Passing a button that is not in this list clears
 		/// all five.
 		/// </summary>
-		private void SetButtonPused(ToolBarButton button)
+		private void SetButtonPushed(ToolBarButton button)
 		{
 			btnDragMove.Pushed=(btnDragMove==button);
 			btnPoint.Pushed=(btnPoint==button);
@@ -1097,27 +1097,27 @@ namespace XDBDesigner
 			}
 			else if (e.Button==btnDragMove)
 			{
-				SetButtonPused(e.Button);
+				SetButtonPushed(e.Button);
 				myDesignControl.CancelLabelEdit();
 				myDesignControl.MouseDragScroll=true;
 			}
 			else if (e.Button==btnPoint)
 			{
-				SetButtonPused(e.Button);
+				SetButtonPushed(e.Button);
 				myDesignControl.CancelLabelEdit();
 				myDesignControl.CancelCreateElement();
 				myDesignControl.MouseDragScroll=false;
 			}
 			else if (e.Button==btnNewGroup)
 			{
-				SetButtonPused(e.Button);
+				SetButtonPushed(e.Button);
 				myDesignControl.CancelLabelEdit();
 				myDesignControl.MouseDragScroll=false;
 				myDocument.BeginCreateElement(myHelper.GetTagName(typeof(DesignDBTableGroupElement)));
 			}
 			else if (e.Button==btnNewTable)
 			{
-				SetButtonPused(e.Button);
+				SetButtonPushed(e.Button);
 				myDesignControl.CancelLabelEdit();
 				myDesignControl.MouseDragScroll=false;
 				myDocument.BeginCreateElement(myHelper.GetTagName(typeof(DesignDBTableElement)));
@@ -1160,7 +1160,7 @@ namespace XDBDesigner
 			}
 			else if (e.Button==btnNewLink)
 			{
-				SetButtonPused(e.Button);
+				SetButtonPushed(e.Button);
 				myDesignControl.CancelLabelEdit();
 				myDesignControl.MouseDragScroll=false;
 				myDocument.BeginCreateElement(myHelper.GetTagName(typeof(DesignDBFieldLinkElement)),

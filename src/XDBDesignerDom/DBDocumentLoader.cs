@@ -54,7 +54,7 @@ namespace XDBDesignerDom
 		{
 			CheckDocument() ;
 			// Counts the imported columns. This count is the return value.
-			int nExportFields = 0 ;
+			int nImportFields = 0 ;
 			try
 			{
 				myDocument.Loading = true ;
@@ -128,16 +128,16 @@ namespace XDBDesignerDom
 										"c:Keys/o:Key[@Id = '" + strPrimKeyRef + "']/c:Key.Columns/o:Column/@Ref",nsm))
 										primKeys.Add(colRefNode.Value);
 								}
-								StringCollection indepedentKeys = new StringCollection();
+								StringCollection indexedKeys = new StringCollection();
 
 								// Columns of every key, including the primary key, count as
 								// indexed.
 								foreach(XmlNode colRefNode in el.SelectNodes("c:Keys/o:Key/c:Key.Columns/o:Column/@Ref",nsm))
-									indepedentKeys.Add(colRefNode.Value);
+									indexedKeys.Add(colRefNode.Value);
 
 								foreach(XmlElement colEl in el.SelectNodes("c:Columns/o:Column",nsm))
 								{
-									nExportFields ++ ;
+									nImportFields ++ ;
 									DesignDBFieldElement field = new DesignDBFieldElement() ;
 									table.Add(field);
 									field.Name = ReadXMLValue(colEl,"a:Code",nsm) ;
@@ -154,7 +154,7 @@ namespace XDBDesignerDom
 									field.FieldType = strType ;
 									field.FieldWidth = ReadXMLValue(colEl,"a:Length",nsm) ;
 									field.FieldPrimaryKey = primKeys.Contains(colEl.GetAttribute("Id")) ;
-									field.FieldIndexed = indepedentKeys.Contains(colEl.GetAttribute("Id")) ;
+									field.FieldIndexed = indexedKeys.Contains(colEl.GetAttribute("Id")) ;
 								}
 							
 								table.RefreshPreferredWidth() ;
@@ -189,7 +189,7 @@ namespace XDBDesignerDom
 					// element is kept.
 					myDocument.Bounds = new Rectangle(0,0,nMaxWidth + 20, nTop + 20) ;
 				}				
-				return nExportFields  ;
+				return nImportFields  ;
 			}
 			finally
 			{
@@ -239,7 +239,7 @@ namespace XDBDesignerDom
 		/// </summary>
 		/// <param name="connection">oracle数据库连接</param>
 		/// <returns></returns>
-		public int LoadFromOralce(IDbConnection connection)
+		public int LoadFromOracle(IDbConnection connection)
 		{
 			CheckDocument() ;
 

@@ -34,7 +34,7 @@ namespace XDBDesignerDom
         private bool bolFieldPrimaryKey = false;
         private bool bolFieldIndexed = false;
         private bool bolFieldHasDefaultValue = false;
-        private string bolFieldDefaultValue = null;
+        private string strFieldDefaultValue = null;
         private bool bolFieldIsBoolean = false;
         private string strFieldTrueValue = null;
         private string strFieldFalseValue = null;
@@ -196,11 +196,11 @@ namespace XDBDesignerDom
         {
             get
             {
-                return this.bolFieldDefaultValue;
+                return this.strFieldDefaultValue;
             }
             set
             {
-                this.bolFieldDefaultValue = value;
+                this.strFieldDefaultValue = value;
             }
         }
 

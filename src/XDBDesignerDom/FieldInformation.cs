@@ -113,7 +113,7 @@ namespace XDBDesignerDom {
         /// <summary>
         /// 是否数字型字段
         /// </summary>
-        public bool IsNumberic
+        public bool IsNumeric
         {
             get
             {

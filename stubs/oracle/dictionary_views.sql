@@ -1,7 +1,7 @@
 -- Stand-in for Oracle, which cannot run here: the data dictionary views that
 -- DBStructInformation.LoadFromOracle reads, made in a PostgreSQL database from PostgreSQL's own
 -- catalog, for the tables of the current schema that the current user owns. Hand
--- DBDocumentLoader.LoadFromOralce an NpgsqlConnection to that database.
+-- DBDocumentLoader.LoadFromOracle an NpgsqlConnection to that database.
 CREATE OR REPLACE VIEW user_tables AS
   SELECT c.relname::text AS table_name, c.oid AS table_oid
   FROM pg_class c

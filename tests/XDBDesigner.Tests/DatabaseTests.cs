@@ -78,7 +78,7 @@ namespace XDBDesigner.Tests
             using (NpgsqlConnection conn = new NpgsqlConnection(Setting("XDB_PG")))
             {
                 conn.Open();
-                Assert.Equal(7, new DBDocumentLoader(doc).LoadFromOralce(conn));
+                Assert.Equal(7, new DBDocumentLoader(doc).LoadFromOracle(conn));
             }
             AssertTables(doc);
             Assert.Equal("名称", Field(doc, "customer", "name").Title);
