@@ -1397,10 +1397,7 @@ namespace XDBDesigner
 				dlg.CheckFileExists=true;
 
 				if (dlg.ShowDialog(this)==DialogResult.OK)
-				{
-					string strFileName=dlg.FileName;
-					OpenDocument(strFileName);
-				}
+					OpenDocument(dlg.FileName);
 			}
 		}
 

@@ -90,7 +90,7 @@ namespace XDBDesignerDom
                 if( myTable == null )
                     return this.strName;
                 else
-                    return ((DesignDBTableElement)myParent).Name + "." + this.strName;
+                    return myTable.Name + "." + this.strName;
             }
         }
 
