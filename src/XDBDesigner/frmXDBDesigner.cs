@@ -1174,8 +1174,8 @@ namespace XDBDesigner
 				}
 			}
 
-			// Every toolbar click ends with a view update and a button-state refresh, including
-			// the early-return-free paths. Only the "no table selected" path returns early.
+			// Every toolbar click ends with a view update and a button-state refresh. Only the
+			// "no table selected" path returns early.
 			myDocument.UpdateView();
 			UpdateButtonState();
 		}

@@ -98,9 +98,8 @@ namespace XDBDesignerDom
 						{
 							for(int i= 0;i<iRect.Length; i++)
 								iRect[i] = (int)(iRect[i] * 0.017) ;
-							// The four values are left, top, right, bottom, so the example gives a
-							// 170 by 102 rectangle. Any count other than four leaves the bounds
-							// empty.
+							// The four values are left, top, right, bottom. Any count other than
+							// four leaves the bounds empty.
 							TableRect = new Rectangle(iRect[0],iRect[1],iRect[2] - iRect[0],iRect[3] - iRect[1]) ;
 						}
 						

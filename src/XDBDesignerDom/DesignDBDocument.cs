@@ -4,7 +4,7 @@ namespace XDBDesignerDom
 {
 	#region "类: DesignDBDocument - 数据库文档设计对象类"
     /// <summary>
-    /// esignDBDocument - 数据库文档设计对象类
+    /// DesignDBDocument - 数据库文档设计对象类
     /// </summary>
     [DesignType("DBDocument",Icon="database.bmp")]
     [DesignProperty("Title")]

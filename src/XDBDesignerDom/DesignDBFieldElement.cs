@@ -4,7 +4,7 @@ namespace XDBDesignerDom
 {
 	#region "类: DesignDBFieldElement - 字段 设计类"
     /// <summary>
-    /// esignDBFieldElement - 字段 设计类
+    /// DesignDBFieldElement - 字段 设计类
     /// </summary>
     [DesignType("Field",Icon="field.bmp")]
     [DesignProperty("ID")]

@@ -4,7 +4,7 @@ namespace XDBDesignerDom
 {
 	#region "类: DesignDBFieldLinkElement - 表之间关系 设计类"
     /// <summary>
-    /// esignDBFieldLinkElement - 表之间关系 设计类
+    /// DesignDBFieldLinkElement - 表之间关系 设计类
     /// </summary>
     [DesignType("Link",Icon="link.bmp")]
     [DesignProperty("ID")]

@@ -4,7 +4,7 @@ namespace XDBDesignerDom
 {
 	#region "类: DesignDBTableElement - 数据表 设计类"
     /// <summary>
-    /// esignDBTableElement - 数据表 设计类
+    /// DesignDBTableElement - 数据表 设计类
     /// </summary>
     [DesignType("Table",Icon="table.bmp")]
     [DesignProperty("ID")]

@@ -4,7 +4,7 @@ namespace XDBDesignerDom
 {
 	#region "类: DesignDBTableGroupElement - 表分组设计类"
     /// <summary>
-    /// esignDBTableGroupElement - 表分组设计类
+    /// DesignDBTableGroupElement - 表分组设计类
     /// </summary>
     [DesignType("TableGroup",Icon="group.bmp")]
     [DesignProperty("ID")]
